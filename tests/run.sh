@@ -20,17 +20,19 @@ body=$(curl -s $page)
 check "$(has '<td colspan="17" align="center">-</td>')" 1 "empty list row"
 check "$(has spCancanConfig)" 0 "Cancan span without EDCType 110"
 
-sql "INSERT INTO PayTypeGroup VALUES (1, 1, 'Cash Group'), (1, 2, 'Other Language Group');
+sql "INSERT INTO PayTypeGroup VALUES (1, 1, 'Cash Group'), (1, 2, 'Other Language Group'), (2, 1, 'Cards & Gifts');
 INSERT INTO EDC_TypeName VALUES (5, 'Old EDC', 1), (110, 'Cancan', 0);
 INSERT INTO PayType (TypeID, PayTypeCode, PayType, PayTypeGroupID, DisplayName, PrepaidDiscountPercent, IsVAT, ConvertPayTypeTo, EDCType) VALUES
 (1, 'CA', 'Cash', 1, 'Cash Display', 1234.5, 1, 0, 0), (2, 'CR', 'Credit', 1, 'Credit', 0, 0, 0, 0),
-(3, 'CP', 'Coupon', 1, 'Coupon', 0, 0, 1, 0), (4, 'OLD', 'Hidden', 1, 'Hidden', 0, 0, 0, 5), (5, 'CC', 'Cancan', 1, 'Cancan', 0, 0, 0, 110);"
+(3, 'CP', 'Coupon', 1, 'Coupon', 0, 0, 1, 0), (4, 'OLD', 'Hidden', 1, 'Hidden', 0, 0, 0, 5), (5, 'CC', 'Cancan', 1, 'Cancan', 0, 0, 0, 110), (6, 'G<1>', 'Gift & Go', 2, '<Gift>', 0, 0, 6, 0);"
 body=$(curl -s $page)
 check "$(row 1 | grep -cF "<td>Cash Group</td>")" 1 "group name in LangID 1"
 check "$(has 'Other Language Group')" 0 "group name of another language"
 check "$(row 1 | grep -cF "1,234.50 %</td>${td}Yes</td>${td}No</td>")" 1 "discount format, Yes and No"
 check "$(row 3 | grep -cF "${td}Cash Display</td>")" 1 "converted pay type"
 check "$(row 1 | grep -cF "${td}-</td>${td}No</td>")" 1 "no conversion"
+check "$(row 6 | grep -F '<td>G&lt;1&gt;</td><td style="width:170px;">Gift &amp; Go</td><td>Cards &amp; Gifts</td><td style="width:250px;">&lt;Gift&gt;</td>' |
+    grep -cF "${td}&lt;Gift&gt;</td>${td}No</td>")" 1 "names shown as text"
 check "$(has '>Hidden<')" 0 "pay type of a deleted EDC type"
 check "$(row 2 | grep -cF '<td style="text-align:center; width:40px;">-</td>')" 1 "no delete link for TypeID 2"
 check "$(row 3 | grep -cF "DeleteConfirm('manage_paymenttype.aspx?action=delete&paytypeid=3')")" 1 "delete link"

@@ -85,16 +85,16 @@ public partial class Preferences_manage_paymenttype : System.Web.UI.Page,System.
 
                     sb.Append("<tr>" +
                                 "<td style=\"text-align:center;\">" + Convert.ToString(db.Rows[i]["TypeID"]) + "</td>" +
-                                "<td>" + Convert.ToString(db.Rows[i]["PayTypeCode"]) + "</td>" +
-                                "<td style=\"width:170px;\">" + Convert.ToString(db.Rows[i]["PayType"]) + "</td>" +
-                                "<td>" + Convert.ToString(db.Rows[i]["PayTypeGroupName"]) + "</td>" +
-                                "<td style=\"width:250px;\">" + Convert.ToString(db.Rows[i]["DisplayName"]) + "</td>" +
+                                "<td>" + HttpUtility.HtmlEncode(Convert.ToString(db.Rows[i]["PayTypeCode"])) + "</td>" +
+                                "<td style=\"width:170px;\">" + HttpUtility.HtmlEncode(Convert.ToString(db.Rows[i]["PayType"])) + "</td>" +
+                                "<td>" + HttpUtility.HtmlEncode(Convert.ToString(db.Rows[i]["PayTypeGroupName"])) + "</td>" +
+                                "<td style=\"width:250px;\">" + HttpUtility.HtmlEncode(Convert.ToString(db.Rows[i]["DisplayName"])) + "</td>" +
                                 "<td style=\"text-align:right;\">" + Convert.ToDouble(db.Rows[i]["PrepaidDiscountPercent"]).ToString("#,##0.00") + " %</td>" +
                                 "<td style=\"text-align:center;\">" + strIsVat + "</td>" +
                                 "<td style=\"text-align:center;\">" + strIsRequire + "</td>" +
                                 "<td style=\"text-align:center;\">" + strIsOpenDrawer + "</td>" +
                                 "<td style=\"text-align:center;\">" + strReceiptPayType + "</td>" +
-                                "<td style=\"text-align:center;\">" + Convert.ToString(db.Rows[i]["ConvertToDisplayName"]) + "</td>" +
+                                "<td style=\"text-align:center;\">" + HttpUtility.HtmlEncode(Convert.ToString(db.Rows[i]["ConvertToDisplayName"])) + "</td>" +
                                 "<td style=\"text-align:center;\">" + strDNPayType + "</td>" +
                                 "<td style=\"text-align:center;\">" + Convert.ToString(db.Rows[i]["NoPrintReceiptCopy"]) + "</td>" +
                                 "<td style=\"text-align:center;\">" + Convert.ToString(db.Rows[i]["PayTypeOrdering"]) + "</td>" +
