@@ -45,8 +45,7 @@ public partial class Preferences_manage_paymenttype : System.Web.UI.Page,System.
                     " WHERE p.Deleted=0 AND (et.Deleted = 0 OR et.Deleted IS NULL) " + 
                     " Order By p.TypeID;";
 
-        DataTable db = objDB.List(sql, objCon);
-        return db;
+        return objDB.List(sql, objCon);
     }
 
     public void BindPayType(DataTable db)
