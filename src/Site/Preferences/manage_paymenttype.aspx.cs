@@ -153,7 +153,7 @@ public partial class Preferences_manage_paymenttype : System.Web.UI.Page,System.
 
     public bool HasCancanPaymentSetting()
     {
-        DataTable dt = objDB.List("SELECT * From PayType Where EDCType = " + 110.ToString(), objCon);
+        DataTable dt = objDB.List("SELECT * From PayType Where EDCType = 110", objCon);
 
         if (dt.Rows.Count == 0)
         {
